@@ -39,7 +39,7 @@ public static class Host
     }
 
     // a client's player and its connection, handed to the server as Mirror does when the client joins
-    public static Player Connect(GameStateInterface state, int connectionId, bool isLocalPlayer)
+    public static void Connect(GameStateInterface state, int connectionId, bool isLocalPlayer)
     {
         GameObject playerObject = new GameObject("Player");
         Player player = playerObject.AddComponent<Player>();
@@ -47,6 +47,5 @@ public static class Host
         player.isLocalPlayer = isLocalPlayer;
         NetworkServer.connections[connectionId] = new NetworkConnection { connectionId = connectionId, identity = playerObject.AddComponent<NetworkIdentity>() };
         state.ConnectUser(NetworkServer.connections[connectionId]);
-        return player;
     }
 }
