@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -83,7 +85,9 @@ public class GameStateInterfaceTests
         state.AddChatEntry(new ChatEntry("in room 2", ann), 2);
         Assert.Equal(2, state.chatLogHistory.Last().room);
         Assert.Equal("hello", state.chatLog.Last().message);
+        List<int> synced = state.rooms;
         state.CmdAddRooms(2);
+        Assert.NotSame(synced, state.rooms);
         state.SendToAllRooms(new ChatEntry("to all", state.systemUser));
         Assert.Equal(new[] { 0, 1, 2 }, state.chatLogHistory.Where(c => c.message == "to all").Select(c => c.room));
         for (int i = 0; i < 200; i++)
@@ -113,8 +117,10 @@ public class GameStateInterfaceTests
         state.Breakout(0);
         Assert.Equal(1, Logged("Num Rooms allocated is less than 1"));
         Assert.Equal(new[] { 0 }, state.rooms);
+        List<int> synced = state.rooms;
         state.Breakout(2);
         Assert.Equal(new[] { 0, 1, 2 }, state.rooms);
+        Assert.NotSame(synced, state.rooms); // a SyncVar goes to the clients when it is set, not when its list changes
         Assert.Equal((1, 2), (state.userLookup[-1001].room, state.userLookup[-1002].room));
         Assert.All(new[] { 1, 2 }, room => Assert.Equal(2, state.GetUserList().Count(u => u.userType == UserType.Standard && u.room == room)));
         Assert.Equal(state.userLookup[1].room, HyperChatController.instance.localUser.room);
@@ -124,8 +130,10 @@ public class GameStateInterfaceTests
         Assert.Equal(0, state.userLookup[4].room);
         state.MoveUser("Nobody", 1);
         Assert.Equal(1, Logged("User not found: Nobody"));
+        synced = state.rooms;
         state.EndBreakout();
         Assert.Equal(new[] { 0 }, state.rooms);
+        Assert.NotSame(synced, state.rooms);
         Assert.All(state.GetUserList(), u => Assert.Equal(0, u.room));
         Assert.Equal(new[] { -1000, 1, 2, 3, 4 }, state.userLookup.Keys.OrderBy(k => k));
     }
@@ -160,6 +168,20 @@ public class GameStateInterfaceTests
         Assert.Equal((2, 1), (fromRoom1.room, fromRoom2.room));
         Assert.EndsWith("Ann: North", fromRoom1.message);
         Assert.EndsWith("Ann: South", fromRoom2.message);
+
+        // summaries keep arriving from other threads while frames run
+        Task worker = Task.Run(() =>
+        {
+            for (int i = 0; i < 1000; i++)
+            {
+                state.AddChatEntryAsync(new ChatEntry($"async {i}", ann));
+                Thread.Sleep(1);
+            }
+        });
+        while (!worker.IsCompleted)
+            state.gameObject.SendMessage("Update");
+        state.gameObject.SendMessage("Update");
+        Assert.Equal(1000, state.chatLogHistory.Count(c => c.message.StartsWith("async ")));
     }
 
     [Fact]

@@ -71,11 +71,13 @@ public class GameStateInterface : NetworkBehaviour
         return userLookup.Values.ToList();
     }
     void ExecuteAsyncChats(){
-        if(asyncChats.Count > 0){
-            foreach(ChatEntry c in asyncChats){
-                AddChatEntry(c);
+        lock(asyncChats){
+            if(asyncChats.Count > 0){
+                foreach(ChatEntry c in asyncChats){
+                    AddChatEntry(c);
+                }
+                asyncChats.Clear();
             }
-            asyncChats.Clear();
         }
     }
     public void ConnectUser(NetworkConnection c)
@@ -118,7 +120,7 @@ public class GameStateInterface : NetworkBehaviour
     public void AddChatEntryAsync(ChatEntry c){
         //this is mostly a wrapper to allow async methods to still use chatGPT
         if(!isServer) return;
-        asyncChats.Add(c);
+        lock(asyncChats) asyncChats.Add(c);
     }
     public void AddChatEntry(ChatEntry c)
     {
@@ -188,7 +190,7 @@ public class GameStateInterface : NetworkBehaviour
     {
         for (int i = 0; i < numRooms; i++)
         {
-            rooms.Add(rooms.Max() + 1);
+            rooms = rooms.Append(rooms.Max() + 1).ToList();
         }
     }
     //Context Actions
@@ -209,7 +211,7 @@ public class GameStateInterface : NetworkBehaviour
     {
         if (numRooms < 1) { Debug.LogError("Num Rooms allocated is less than 1"); return; }
         List<int> roomsPool = new List<int>();
-        rooms.Clear();
+        rooms = new List<int>();
         rooms.Add(0);
         for (int room = 1; room < numRooms + 1; room++)
         {
@@ -240,7 +242,7 @@ public class GameStateInterface : NetworkBehaviour
     }
     public void EndBreakout()
     {
-        rooms.Clear();
+        rooms = new List<int>();
         rooms.Add(0);
         List<int> connections = userLookup.Where(o => o.Value.userType != UserType.System).Select(o => o.Key).ToList();
         foreach (int id in connections)
