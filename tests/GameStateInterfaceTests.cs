@@ -130,6 +130,8 @@ public class GameStateInterfaceTests
         Assert.Equal(0, state.userLookup[4].room);
         state.MoveUser("Nobody", 1);
         Assert.Equal(1, Logged("User not found: Nobody"));
+        state.Breakout(2); // again, to deal the users anew
+        Assert.Equal(2, Logged("Finished Partitioning"));
         synced = state.rooms;
         state.EndBreakout();
         Assert.Equal(new[] { 0 }, state.rooms);
@@ -160,7 +162,8 @@ public class GameStateInterfaceTests
         Assert.Contains("ending with: Room 2: Summary of", state.chatLogHistory.Last().message);
 
         state.Propagate();
-        await WaitFor(() => Logged("Finished Summarize") == 3);
+        await WaitFor(() => Logged("All Propagations completed") == 1);
+        Assert.Equal(3, Logged("Finished Summarize"));
         Assert.DoesNotContain(state.chatLogHistory, c => c.user.username == "Room Observer 1");
         state.gameObject.SendMessage("Update");
         ChatEntry fromRoom1 = state.chatLogHistory.Single(c => c.user.username == "Room Observer 1");

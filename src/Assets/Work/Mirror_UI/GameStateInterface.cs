@@ -220,7 +220,7 @@ public class GameStateInterface : NetworkBehaviour
             AddChatEntry(new ChatEntry($"Welcome to ThinkTank {room}", systemUser, room, false));
             User tempUser = new User($"Room Observer {room}", Color.yellow, UserType.System);
             tempUser.room = room;
-            userLookup.Add(-1000-room, tempUser);
+            userLookup[-1000-room] = tempUser;
         }
         Debug.Log($"New rooms: {rooms}");
         //users
@@ -351,7 +351,7 @@ public class GameStateInterface : NetworkBehaviour
             int receiverRoom = ((room + propagationIndex - 1) % rooms.Max()) + 1;
             var new_task = Task.Run(() =>
             {
-                PropagateRoomSummary(room, receiverRoom);
+                return PropagateRoomSummary(room, receiverRoom);
             });
             tasks.Add(new_task);
         }
@@ -360,7 +360,7 @@ public class GameStateInterface : NetworkBehaviour
         Debug.Log($"All Propagations completed. Propagation Index: {propagationIndex}");
         propagationIndex++;
     }
-    private async void PropagateRoomSummary(int room, int receiverRoom)
+    private async Task PropagateRoomSummary(int room, int receiverRoom)
     {
         //we have to synchronously execute the chatGPT calls so use AddChatEntryAsync
         // extract room chat history
