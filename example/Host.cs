@@ -1,4 +1,4 @@
-// The start: plays Unity's and Mirror's part for ThinkScape's server in host mode, and no more.
+// The example host: plays Unity's and Mirror's part for ThinkScape's server in host mode, and no more.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
